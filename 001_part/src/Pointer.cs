@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Pointer : MonoBehaviour {
+
+	Camera cam;
+	void Start () {
+	
+	}
+}
