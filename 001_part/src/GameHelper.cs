@@ -54,7 +54,7 @@ public class GameHelper
 		pos = (pos).normalized * pos2.magnitude;
 		pos.z = 3000;
 		
-		Puppet pup = Puppet.instantiate("flocks/" + instance.selectName(), pos);
+		Puppet pup = Puppet.instantiate("flocks/" + instance.selectName(), pos).GetComponent<Puppet>();
 		Flock flock = pup.GetComponentInChildren<Flock>();
 		flock.RandomizeChilds();
 		

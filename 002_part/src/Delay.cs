@@ -27,6 +27,7 @@ public class Delay : PuppetAction {
 		}
 		pa.tag = tag;
 		pa._order = order;
+		pa._phase = phase;
 		pa.destroyed2 = pa.destroyed = false;
 		pa.action = act;
 		pa.time = time;

@@ -173,7 +173,7 @@ public class Puppet : MonoBehaviour
 		{
 			return;
 		}
-		Delay myDelay = Delay.Get(pup: this, time: time, action: action, tag: tag, priority: priority, phase: phase);
+		Delay myDelay = Delay.Get(pup: this, time: time, act: action, tag: tag, order: priority, phase: phase);
 		// A delay created while the puppet is disabled starts suspended and only begins to count
 		// when OnEnable clears the flag.
 		myDelay.suspended = !base.enabled;
@@ -270,7 +270,7 @@ public class Puppet : MonoBehaviour
 	#endregion
 
 	#region My PuppetActions
-	public void SetUpdate(Action action, string tag, UpdatePhase phase = UpdatePhase.logicStandard, int priority = 0)
+	public void SetUpdate(Action action, string tag = null, UpdatePhase phase = UpdatePhase.logicStandard, int priority = 0)
 	{
 		// The update is removed from the list before it is destroyed, so the same tag is never
 		// scheduled twice.
@@ -283,7 +283,7 @@ public class Puppet : MonoBehaviour
 		{
 			return;
 		}
-		PuppetAction myUpdate = PuppetAction.Get(action: action, priority: priority, tag: tag, phase: phase);
+		PuppetAction myUpdate = PuppetAction.Get(act: action, order: priority, tag: tag, phase: phase);
 		myUpdate.suspended = !base.enabled;
 		this.myUpdates.Add(item: myUpdate);
 	}
@@ -594,9 +594,9 @@ public class Puppet : MonoBehaviour
 			// The register and unregister closures are stored so that OnDisable can release the
 			// bindings and OnEnable can add them again. Controls asked for while the puppet is
 			// disabled are dropped, not queued.
-			this.controlCollectionIn[tag] = (() => Inputs.RegisterControl(phase: phase, input: input, player: this.myPlayer, action: action, firstRepeatCooldown: firstRepeatCooldown, repeatCooldown: repeatCooldown));
+			this.controlCollectionIn[tag] = (() => Inputs.RegisterControl(phase: phase, button: input, player: this.myPlayer, action: action, firstRepeatCooldown: firstRepeatCooldown, repeatCooldown: repeatCooldown));
 			this.controlCollectionIn[tag]();
-			this.controlCollectionOut[tag] = (() => Inputs.UnRegisterControl(phase: phase, input: input, player: this.myPlayer, action: action));
+			this.controlCollectionOut[tag] = (() => Inputs.UnRegisterControl(phase: phase, button: input, player: this.myPlayer, action: action));
 		}
 	}
 	public void UnRegisterControl(string tag)

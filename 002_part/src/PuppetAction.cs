@@ -76,6 +76,7 @@ public class PuppetAction {
 
 		pa.tag = tag;
 		pa._order = order;
+		pa._phase = phase;
 		pa.destroyed2 = pa.destroyed = false;
 		pa.action = act;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// A string-to-Object map that Unity can serialize. Parallel key and value lists are the stored
