@@ -15,7 +15,10 @@ static class Program
 		while (!Engine.quitRequested && (line = Console.ReadLine()) != null) {
 			if (line.Trim().Length > 0) {
 				Console.WriteLine("> " + line.Trim());
-				Console.WriteLine(Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)));
+				string said = Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
+				if (said.Length > 0) {
+					Console.WriteLine(said);
+				}
 			}
 		}
 		if (Engine.quitRequested) {
