@@ -28,7 +28,7 @@ namespace DG.Tweening {
 				try {
 					t.Advance(deltaTime);
 				} catch (Exception e) {
-					Debug.LogWarning("DOTween: a tween threw and was killed. " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+					Debug.LogError("DOTween: a tween threw and was killed. " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 					t.killed = true;
 					t.playing = false;
 				}
