@@ -54,6 +54,7 @@ public class Flock : Base
 				void OnDestroy ()
 				{
 	GameMaster.caller.CancelListen ("endGameplay", DestroyMe);
+	deadFlocks.Remove (this);
 				}
     void FindRandomObjective()
     {
@@ -120,7 +121,7 @@ public class Flock : Base
 	{
 		if(inCombat)
 		{
-			pup.CancelWaitToDo("FindRandomObjective");
+			pup.CancelWaitToDo("newObjective");
 			GoTowardMyFlock();
 		}
 	}
@@ -190,9 +191,11 @@ public class Flock : Base
 		deadOnes.Sort(delegate (Flockie x, Flockie y) {
 	    return (int)x.health-(int)y.health;
 	});
+	// Raised units join flockies only when their resurrect clip ends, so the room is counted here.
+	int room=MyFlock.instance.numMax-MyFlock.instance.flockies.Count;
 	while(i-->0)
 	{
-			if(MyFlock.instance.flockies.Count<MyFlock.instance.numMax)
+			if(room-->0)
 			{
 			    deadOnes[i].ConvertTo(MyFlock.instance);
 			}else{

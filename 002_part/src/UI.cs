@@ -462,7 +462,7 @@ public class UI : MonoBehaviour {
 		}
 		i -= 3;
 		while(i > 0){
-			ret = ret.Insert(i, ",");
+			ret = ret.Insert(i + (val < 0 ? 1 : 0), ",");
 			i -= 3;
 		}
 		return ret;

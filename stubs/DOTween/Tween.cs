@@ -224,10 +224,11 @@ namespace DG.Tweening {
 				Finish();
 		}
 
-		/// <summary>Jumps to the start and pauses, firing OnRewind.</summary>
+		/// <summary>Jumps to the start and pauses, firing OnRewind if it had left the start.</summary>
 		public void Rewind(bool includeDelay = true) {
 			if (killed || rewinding)
 				return;
+			bool moved = position > 0f || complete;
 			playing = false;
 			position = 0f;
 			complete = false;
@@ -236,7 +237,7 @@ namespace DG.Tweening {
 			Startup();
 			Render();
 			TweenCallback cb = onRewind;
-			if (cb == null)
+			if (cb == null || !moved)
 				return;
 			rewinding = true;
 			try {

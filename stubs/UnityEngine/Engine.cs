@@ -463,6 +463,9 @@ namespace UnityEngine
 		}
 
 		static object CopyValue(object value, Type type, Dictionary<Object, Object> map) {
+			if (type == typeof(string)) {
+				return value ?? string.Empty;
+			}
 			if (value == null || type.IsPrimitive || type.IsEnum || type == typeof(string)) {
 				return value;
 			}
