@@ -192,7 +192,7 @@ public class FrameworkJobs : FrameworkScene {
 		GameObject page = Child(root, "fwNavPage", typeof(UIPage), typeof(UIControl), typeof(UIControlReaction));
 		UIControlReaction reaction = page.GetComponent<UIControlReaction>();
 		reaction.function = "Other";
-		Set(reaction, "buttons", new[] { ControllerButton.X });
+		World.Set(reaction, "buttons", new[] { ControllerButton.X });
 		for (int i = 0; i < 3; i++) {
 			GameObject button = Child(page, "fwNav" + i, typeof(UIButton));
 			button.GetComponent<UIButton>().function = "Press";
@@ -328,7 +328,7 @@ public class FrameworkJobs : FrameworkScene {
 		library.clips.Add(new tk2dSpriteAnimationClip("pop", 60, 6, false));
 		Engine.RegisterPrefab("fw/anim", () => {
 			GameObject go = new GameObject("fwAnim", typeof(Puppet), typeof(PoolOnAnimComplete));
-			Set(go.GetComponent<PoolOnAnimComplete>(), "effectAnimName", "pop");
+			World.Set(go.GetComponent<PoolOnAnimComplete>(), "effectAnimName", "pop");
 			Child(go, "sprite", typeof(tk2dSprite), typeof(tk2dSpriteAnimator)).GetComponent<tk2dSpriteAnimator>().Library = library;
 			return go;
 		});

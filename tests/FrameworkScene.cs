@@ -118,7 +118,7 @@ public abstract class FrameworkScene : IDisposable {
 
 	protected static void Tune(UIReaction reaction, ReactionTrigger trigger, string field, object value) {
 		reaction.trigger = trigger;
-		Set(reaction, field, value);
+		World.Set(reaction, field, value);
 	}
 
 	/// <summary>An inactive root: what is added under it wakes when it is activated, as a level does.</summary>
@@ -137,18 +137,6 @@ public abstract class FrameworkScene : IDisposable {
 			go.AddComponent(t);
 		}
 		return go;
-	}
-
-	/// <summary>Sets a serialized field, private ones too, as the editor does.</summary>
-	protected static void Set(object target, string field, object value) {
-		for (Type t = target.GetType(); t != null; t = t.BaseType) {
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) {
-				f.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingMemberException(target.GetType().Name, field);
 	}
 
 	/// <summary>The process's UI (the game's, or one made here) calling this test's FPI.</summary>

@@ -16,7 +16,7 @@ public class GameRules : IDisposable {
 	readonly int errors;
 
 	public GameRules() {
-		Type.GetType("World, host", true).GetMethod("Register").Invoke(null, null);
+		World.Register();
 		Assert.NotNull(UI.instance);
 		GameMaster.ingame = false;
 		Flock.deadFlocks.Clear();
