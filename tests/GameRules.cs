@@ -126,7 +126,7 @@ public class GameRules : IDisposable {
 		Assert.All(beaten.deadOnes, f => Assert.Null(f.battlingWith));
 		Vector3 over = beaten.deadOnes.Last().transform.position + new Vector3(0, 50, -100);
 		Transform marker = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<NecromanceMe>())
-			.Single(m => (m.transform.position - over).magnitude < 1).transform.GetChild(0);
+			.Single(m => (m.transform.position - over).magnitude < 1).transform.FindChild("ui_tuto_clicktonecro");
 		float[] heights = Enumerable.Range(0, 70).Select(i => { Frames(1); return marker.localPosition.y; }).ToArray();
 		Assert.InRange(heights.Max(), 30, 34);
 		Assert.Equal(0, heights.Skip(heights.ToList().IndexOf(heights.Max())).Min(), 1);

@@ -16,10 +16,7 @@ namespace DG.Tweening {
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
-			Action<Vector3> set = v => target.localPosition = v;
-			if (snapping)
-				set = v => target.localPosition = new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z));
-			return DOTween.To(() => target.localPosition, set, endValue, duration);
+			return DOTween.To(() => target.localPosition, v => target.localPosition = v, endValue, duration);
 		}
 
 		public static Tweener DORotate(this Transform target, Vector3 endValue, float duration) {

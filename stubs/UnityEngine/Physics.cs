@@ -60,7 +60,6 @@ namespace UnityEngine
 		}
 		public void Sleep() { sleeping = true; }
 		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
 	}
 
 	public static class Physics2D

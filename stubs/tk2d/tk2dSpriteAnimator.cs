@@ -17,24 +17,6 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 	int plays;		// bumped by Play, so a callback that plays another clip ends the old one's stepping
 	const float Slack = 1e-3f;	// frames; keeps summed frame times (e.g. 30 x 0.2) from ending a frame late
 
-	public tk2dSpriteAnimationClip CurrentClip {
-		get { return clip; }
-	}
-
-	/// <summary>Name of the current clip, null before any Play.</summary>
-	public string CurrentClipName {
-		get { return clip != null ? clip.name : null; }
-	}
-
-	/// <summary>True from Play until a once-clip completes; a looped clip plays on.</summary>
-	public bool Playing {
-		get { return playing; }
-	}
-
-	public int CurrentFrame {
-		get { return frame < 0 ? 0 : frame; }
-	}
-
 	/// <summary>
 	/// Starts the named clip of the Library from frame 0 (entered, and its event fired, on the next
 	/// Update, so callbacks set right after Play are in place). The clip already playing and not
