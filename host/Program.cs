@@ -119,7 +119,7 @@ static class Program
 		List<string> lines = new List<string>();
 		lines.Add(string.Format("frame {0}  level {1}  state {2}  music {3}", Time.frameCount, Engine.loadedLevel, PuppetMaster.gameState, AudioController.music ?? "none"));
 		lines.Add("sounds: " + string.Join(", ", AudioController.sounds.Select(s => s.Key + " " + s.Value)));
-		lines.Add("pages: " + string.Join(", ", All<UIPage>().Where(p => p.isOpen).Select(p => p.name)));
+		lines.Add("pages: " + string.Join(", ", All<UIPage>().Where(p => p.isOpen && p.gameObject.activeInHierarchy).Select(p => p.name)));
 		UIPage hud = UI.GetPage("hud", false);
 		tk2dClippedSprite fill = hud != null ? hud.GetComponentInChildren<tk2dClippedSprite>() : null;
 		if (fill != null) {

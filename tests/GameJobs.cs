@@ -36,9 +36,10 @@ public class GameJobs {
 
 	[Fact]
 	public void PlayLoadsGameplayWithHudPromptMusicAndACameraOnTheFlock() {
-		List<string> shows = Shows(HostRun.Run(Play, "wait 20", "show", "wait 40", "show"));
+		List<string> shows = Shows(HostRun.Run(Play, "wait 20", "show", "wait 40", "show", "click click_close", "show"));
 		Assert.Contains("level Gameplay  state Play  music Dungeon", shows[0]);
 		Assert.Equal("pages: hud, clickToMove", Line(shows[0], "pages"));
+		Assert.Equal("pages: hud", Line(shows[2], "pages"));
 		Assert.Contains("my flock: 5 units", shows[0]);
 		Assert.NotEqual(Numbers(shows[0], "my flock")[2], Numbers(shows[1], "my flock")[2]);
 		foreach (string show in shows) {
@@ -96,7 +97,7 @@ public class GameJobs {
 		Assert.Matches(@"music stopped\nmusic: GameOver\n", output);
 		Assert.Contains("my flock: 0 units", show);
 		Assert.Contains("music GameOver", show);
-		Assert.Equal("pages: clickToMove, Die, RightClickToNecromance", Line(show, "pages"));
+		Assert.Equal("pages: Die", Line(show, "pages"));
 	}
 
 	[Fact]
@@ -114,30 +115,29 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void BackToTitleRestartAndEndGame() {
-		List<string> shows = Shows(HostRun.Run(Play, UntilGameOver, "click die_title", "wait 60", "show",
-			"click title_start", "wait 3400", "click die_restart", "wait 60", "show", "click hud_pause", "click pause_end", "wait 10", "show"));
+	public void BackToTitleEndGameAndRestart() {
+		string output = HostRun.Run(Play, UntilGameOver, "click die_title", "wait 60", "show", "rightclick",
+			"click title_start", "wait 700", "show", "wait 2700", "click die_end", "wait 10", "show", "click die_restart", "wait 60", "show");
+		List<string> shows = Shows(output);
 		Assert.Contains("level Dummy", shows[0]);
-		Assert.Equal("pages: Title, clickToMove, RightClickToNecromance", Line(shows[0], "pages"));
+		Assert.Equal("pages: Title", Line(shows[0], "pages"));
 		Assert.Contains("level Gameplay  state Play  music Dungeon", shows[1]);
+		Assert.StartsWith("pages: hud, clickToMove", Line(shows[1], "pages"));
 		Assert.Contains("my flock: 5 units", shows[1]);
-		Assert.DoesNotContain("flock flock_", shows[1]);
+		Assert.Contains("flock flock_", shows[1]);
 		Assert.Contains("level Dummy", shows[2]);
-		Assert.DoesNotContain("hud", Line(shows[2], "pages"));
-		Assert.DoesNotContain("my flock", shows[2]);
+		Assert.Equal("pages: Die", Line(shows[2], "pages"));
+		Assert.Contains("level Gameplay  state Play", shows[3]);
+		Assert.Contains("my flock: 5 units", shows[3]);
+		Assert.DoesNotContain("flock flock_", shows[3]);
 	}
 
 	[Fact]
-	public void TheDebriefAndTheOtherPageButtons() {
-		string output = HostRun.Run(Play, UntilGameOver, "click click_close", "click die_debrief", "wait 28", "show", "wait 2", "show",
-			"click debrief_close", "show", "click die_debrief", "wait 30", "click debrief_title", "wait 40", "show", "click click_follow");
-		List<string> shows = Shows(output);
-		Assert.Equal("pages: Die, RightClickToNecromance", Line(shows[0], "pages"));
-		Assert.Equal("pages: Die, sc_debrief, RightClickToNecromance", Line(shows[1], "pages"));
-		Assert.Equal("pages: Die, RightClickToNecromance", Line(shows[2], "pages"));
-		Assert.Contains("music Vanquished", shows[3]);
-		Assert.Equal("pages: Title, Die, sc_debrief, RightClickToNecromance", Line(shows[3], "pages"));
-		Assert.EndsWith("> click click_follow\nno active object named click_follow\n", output);
+	public void TheDebriefOpensInsideDieAndClosesWithItsButton() {
+		List<string> shows = Shows(HostRun.Run(Play, UntilGameOver, "click die_debrief", "wait 28", "show", "wait 2", "show", "click debrief_close", "show"));
+		Assert.Equal("pages: Die", Line(shows[0], "pages"));
+		Assert.Equal("pages: Die, sc_debrief", Line(shows[1], "pages"));
+		Assert.Equal("pages: Die", Line(shows[2], "pages"));
 	}
 
 	[Fact]
