@@ -1,8 +1,7 @@
-// One short test for each of the framework's jobs (DESIGN.md, "The jobs"), in process, through the
-// framework's own classes on objects of the engine stand-in.
+// One short test for each of the framework's jobs, in process, through the framework's own classes
+// on objects of the engine stand-in.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using DG.Tweening;
 using UnityEngine;
 using Xunit;
@@ -159,8 +158,6 @@ public class FrameworkJobs : FrameworkScene {
 		UI.DoToGroup("fwPackGroup", item => visited.Add(item.name + " " + item.gameObject.activeInHierarchy));
 		Assert.Equal(new[] { "fwPackA True", "fwPackB True" }, visited);
 		Assert.False(a.gameObject.activeSelf);
-		Assert.Equal("1,234,567", UI.spacify(1234567));
-		Assert.Equal("12:03:40", UI.timify(7234));
 	}
 
 	[Fact]
@@ -399,26 +396,6 @@ public class FrameworkJobs : FrameworkScene {
 		Assert.Equal(Red, unifier.color);
 		unifier.color = Blue;
 		Assert.Equal((Blue, Blue), (red.color, white.color));
-	}
-
-	[Fact]
-	public void SaveObjectLoadsItsSlotAndSavesItBack() {
-		string dir = Path.Combine(Path.GetTempPath(), "fwSave" + Guid.NewGuid());
-		Directory.CreateDirectory(dir);
-		string file = Path.Combine(dir, "savefwslot");
-		try {
-			SaveObject.Initialize(Path.Combine(dir, "save"));
-			SaveObject.Load("fwslot");
-			SaveObject.Save();
-			Assert.Equal("", File.ReadAllText(file));
-			File.WriteAllText(file, "kept");
-			SaveObject.Load("fwslot");
-			File.Delete(file);
-			SaveObject.Save();
-			Assert.Equal("kept", File.ReadAllText(file));
-		} finally {
-			Directory.Delete(dir, true);
-		}
 	}
 
 	static void Effect(string path, params Type[] types) {

@@ -1,5 +1,5 @@
 // Tests of the rules the framework's jobs rest on, related cases together, in process on objects of
-// the engine stand-in. The skipped ones at the end fail today on a defect named in their reason.
+// the engine stand-in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +61,7 @@ public class FrameworkRules : FrameworkScene {
 		float a = 0, b = 0, c = 0;
 		Tweener longer = DOTween.To(() => a, x => a = x, 1, 0.5f);
 		Tweener shorter = DOTween.To(() => b, x => b = x, 1, 0.25f);
-		// The longest first, as the Shaker hands them (see ATweenTagEndsWithItsLongestTweenWhereverItStands).
+		// The longest first, as the Shaker hands them.
 		pup.Tween("pair", longer, shorter);
 		pup.PauseTween("pair");
 		Frames(5);
@@ -123,30 +123,30 @@ public class FrameworkRules : FrameworkScene {
 	public void InputsFollowRemapsLoseASuspendedFrameAndDeliverACancelledAxisAgain() {
 		List<string> got = new List<string>();
 		KeyCode sixB = Inputs.GetButtonKey(ControllerButton.B, 6);
-		Inputs.keybinds[sixB] = new List<KeyCode> { KeyCode.Space };
+		Inputs.keybinds[sixB] = new List<KeyCode> { KeyCode.Escape };
 		Inputs.playerbinds[7] = 5;
-		Action space = () => got.Add("space"), seven = () => got.Add("seven");
+		Action escape = () => got.Add("escape"), seven = () => got.Add("seven");
 		Action<Vector2> stick = v => {
 			got.Add("stick");
 			if (got.Count == 3) {
 				Inputs.CancelLastAxis();
 			}
 		};
-		Inputs.RegisterControl(InputPhase.ButtonDown, ControllerButton.B, 6, space);
+		Inputs.RegisterControl(InputPhase.ButtonDown, ControllerButton.B, 6, escape);
 		Inputs.RegisterControl(InputPhase.ButtonDown, ControllerButton.Y, 7, seven);
 		Inputs.RegisterControl(InputPhase.AxisRepeat, AxisedControl.RightStick, 5, stick, 5, 2);
 		Inputs.keybinds.Remove(sixB);
 		Inputs.playerbinds.Remove(7);
-		Hold(KeyCode.Space);
+		Hold(KeyCode.Escape);
 		Hold(Inputs.GetButtonKey(ControllerButton.Y, 5));
 		Inputs.SuspendThisFrame();
-		Hold(KeyCode.Space);
+		Hold(KeyCode.Escape);
 		Input.axes[Inputs.GetAxisName(ControllerAxis.RY, 5)] = 1;
 		Frames(3);
-		Inputs.UnRegisterControl(InputPhase.ButtonDown, ControllerButton.B, 6, space);
+		Inputs.UnRegisterControl(InputPhase.ButtonDown, ControllerButton.B, 6, escape);
 		Inputs.UnRegisterControl(InputPhase.ButtonDown, ControllerButton.Y, 7, seven);
 		Inputs.UnRegisterControl(InputPhase.AxisRepeat, AxisedControl.RightStick, 5, stick);
-		Assert.Equal(new[] { "space", "seven", "stick", "stick" }, got);
+		Assert.Equal(new[] { "escape", "seven", "stick", "stick" }, got);
 	}
 
 	[Fact]
@@ -229,8 +229,8 @@ public class FrameworkRules : FrameworkScene {
 		Assert.Equal(new[] { "Other fwFrontButton", "Press fwBackButton" }, fpi.calls);
 	}
 
-	[Fact]
-	public void ASubcategoryHighlightsItsDefaultAndTakesTheStickAmongItsButtons() {
+	/// <summary>An open page with a button and, right of it, a subcategory of two buttons, the first its default.</summary>
+	UIButton[] Subcategory() {
 		Ui();
 		GameObject root = Asleep("fwSubs");
 		GameObject page = Child(root, "fwSubPage", typeof(UIPage), typeof(UIControl));
@@ -248,11 +248,25 @@ public class FrameworkRules : FrameworkScene {
 		root.SetActive(true);
 		page.GetComponent<UIPage>().Open(true, false);
 		Frames(15);
+		return inner;
+	}
+
+	[Fact]
+	public void ASubcategoryHighlightsItsDefaultAndTakesTheStickAmongItsButtons() {
+		UIButton[] inner = Subcategory();
 		Stick(ControllerAxis.LX, 1);
 		Assert.Equal("Highlight", inner[0].GetComponent<FwProbe>().got.Last());
 		Stick(ControllerAxis.LY, -1);
 		Hold(Inputs.GetButtonKey(ControllerButton.A, 1));
 		Assert.Equal(new[] { "Press fwInner1" }, fpi.calls);
+	}
+
+	[Fact]
+	public void OnceTheStickIsOnASubcategoryAPressesTheDefaultItHighlighted() {
+		Subcategory();
+		Stick(ControllerAxis.LX, 1);
+		Hold(Inputs.GetButtonKey(ControllerButton.A, 1));
+		Assert.Equal(new[] { "Press fwInner0" }, fpi.calls);
 	}
 
 	[Fact]
@@ -308,12 +322,22 @@ public class FrameworkRules : FrameworkScene {
 	}
 
 	[Fact]
-	public void ATwoWayReactionResetsQuietlyWhenItsButtonWakes() {
+	public void ATwoWayReactionRestsAtItsBeginWhenItsButtonWakesAndReversesInPlace() {
 		Ui();
 		GameObject root = Asleep("fwTwoWay");
-		GameObject button = Child(root, "fwTwoWayButton", typeof(UIReactionScale), typeof(UIButton));
-		button.GetComponent<UIReactionScale>().trigger = ReactionTrigger.HighlightUnHighlight;
-		button.GetComponent<UIButton>().function = "Press";
+		UIButton button = Child(root, "fwTwoWayButton", typeof(UIReactionScale), typeof(UIButton)).GetComponent<UIButton>();
+		UIReactionScale scale = button.GetComponent<UIReactionScale>();
+		scale.trigger = ReactionTrigger.SelectUnselect;
+		scale.begin = new Vector2(0.5f, 0.5f);
+		scale.end = new Vector2(1.5f, 1.5f);
+		button.function = "Press";
 		root.SetActive(true);
+		Assert.Equal(0.5f, button.transform.localScale.x);
+		button.Select();
+		Frames(3);
+		float selected = button.transform.localScale.x;
+		button.UnSelect();
+		Frames(1);
+		Assert.InRange(button.transform.localScale.x, 0.5f, selected - 0.01f);
 	}
 }

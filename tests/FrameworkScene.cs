@@ -3,6 +3,7 @@
 // is reused if there, made and then removed if not.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -30,7 +31,8 @@ public class FwProbe : MonoBehaviour {
 public abstract class FrameworkScene : IDisposable {
 	readonly HashSet<GameObject> before = new HashSet<GameObject>();
 	readonly GameState state = PuppetMaster.gameState;
-	readonly int errors;
+	readonly TextWriter console = Console.Out;
+	readonly StringWriter printed = new StringWriter();
 	readonly GameHelper helper = GameHelper.instance;
 	readonly bool ingame = GameMaster.ingame;
 	UI ui;
@@ -58,7 +60,7 @@ public abstract class FrameworkScene : IDisposable {
 		if (PuppetMaster.instance == null) {
 			Object.Destroy(new GameObject("fwFirstPuppet", typeof(Puppet)));
 		}
-		errors = Engine.errors;
+		Console.SetOut(printed);
 	}
 
 	public void Dispose() {
@@ -81,7 +83,8 @@ public abstract class FrameworkScene : IDisposable {
 		PuppetMaster.gameState = state;
 		GameHelper.instance = helper;
 		GameMaster.ingame = ingame;
-		Assert.True(errors == Engine.errors, (Engine.errors - errors) + " error(s) logged during the test, see its output");
+		Console.SetOut(console);
+		Assert.DoesNotContain("Error:", printed.ToString());
 	}
 
 	protected static void Frames(int count) {

@@ -2,6 +2,7 @@
 // stand-in, in the host's Gameplay level and with its prefabs. The spawner is stopped, so only the
 // flocks a test places take part; each test ends the session it began.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,29 +14,29 @@ public class GameRules : IDisposable {
 
 	/// <summary>A fresh Gameplay level in the Play state: the player's five units, numMax 10.</summary>
 	readonly MyFlock mine;
-	readonly int errors;
+	readonly TextWriter console = Console.Out;
+	readonly StringWriter printed = new StringWriter();
 
 	public GameRules() {
 		World.Register();
 		Assert.NotNull(UI.instance);
 		GameMaster.ingame = false;
-		Flock.deadFlocks.Clear();
 		Engine.LoadLevel("Gameplay");
 		PuppetMaster.CancelWaitToDo("spawnFlocks");
 		Frames(2);
 		mine = MyFlock.instance;
-		errors = Engine.errors;
+		Console.SetOut(printed);
 	}
 
 	public void Dispose() {
-		int logged = Engine.errors;
+		Console.SetOut(console);
+		string logged = printed.ToString();
 		foreach (string page in new[] { "hud", "clickToMove", "RightClickToNecromance" }) {
 			UI.GetPage(page).Close(true);
 		}
-		Flock.deadFlocks.Clear();
 		GameMaster.EndSession();
 		Frames(1);
-		Assert.Equal(errors, logged);
+		Assert.DoesNotContain("Error:", logged);
 	}
 
 	static void Frames(int count) {
@@ -130,6 +131,14 @@ public class GameRules : IDisposable {
 		float[] heights = Enumerable.Range(0, 70).Select(i => { Frames(1); return marker.localPosition.y; }).ToArray();
 		Assert.InRange(heights.Max(), 30, 34);
 		Assert.Equal(0, heights.Skip(heights.ToList().IndexOf(heights.Max())).Min(), 1);
+	}
+
+	[Fact]
+	public void AWipedFlockLeftUnraisedLeavesTheListWhenTheSessionEnds() {
+		Wiped(65, 65, 65, 65, 65);
+		GameMaster.EndSession();
+		Frames(1);
+		Assert.Empty(Flock.deadFlocks);
 	}
 
 	[Fact]

@@ -270,8 +270,8 @@ public class UIControl : MonoBehaviour {
 
 		UIButton choosen = goodOnes[0];
 		
-		choosen.Highlight(false);
 		_theSelectedButton = choosen;
+		choosen.Highlight(false);
 	}
 
 	/// <summary>

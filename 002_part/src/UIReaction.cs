@@ -32,7 +32,7 @@ public class UIReaction : MonoBehaviour {
 	protected virtual void OnCalled(bool instant){}
 
 	private bool isBilateral {
-		get { return trigger == ReactionTrigger.HighlightUnHighlight || trigger == ReactionTrigger.OpenClose || trigger == ReactionTrigger.HighlightUnHighlight; }
+		get { return trigger == ReactionTrigger.HighlightUnHighlight || trigger == ReactionTrigger.OpenClose || trigger == ReactionTrigger.SelectUnselect; }
 	}
 
 	private void OnCalledWrapped(bool instant){

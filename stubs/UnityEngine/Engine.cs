@@ -26,8 +26,6 @@ namespace UnityEngine
 
 		public static bool quitRequested;
 		public static string loadedLevel;
-		/// <summary>Errors logged so far, exceptions in the scripts included.</summary>
-		public static int errors;
 
 		public static IList<GameObject> Roots { get { return roots.AsReadOnly(); } }
 
@@ -466,7 +464,7 @@ namespace UnityEngine
 			if (type == typeof(string)) {
 				return value ?? string.Empty;
 			}
-			if (value == null || type.IsPrimitive || type.IsEnum || type == typeof(string)) {
+			if (value == null || type.IsPrimitive || type.IsEnum) {
 				return value;
 			}
 			Object obj = value as Object;

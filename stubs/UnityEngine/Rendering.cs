@@ -2,7 +2,7 @@
 // orthographic, one world unit per screen pixel, the screen centred on its world position.
 namespace UnityEngine
 {
-	public enum TransparencySortMode { Default, Perspective, Orthographic }
+	public enum TransparencySortMode { Orthographic }
 
 	public class Renderer : Component
 	{

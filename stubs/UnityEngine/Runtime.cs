@@ -36,23 +36,18 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogError(object message) {
-			Engine.errors++;
-			Console.WriteLine("Error: " + message);
-		}
+		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27,
-		Space = 32,
 		Mouse0 = 323,
 		Mouse1 = 324,
 		JoystickButton0 = 330,
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary }
 
 	public struct Touch
 	{

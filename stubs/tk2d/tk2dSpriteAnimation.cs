@@ -16,8 +16,6 @@ public class tk2dSpriteAnimationClip {
 	/// <summary>Frame indices (0-based) whose entry calls the animator's AnimationEventTriggered.</summary>
 	public int[] eventFrames = new int[0];
 
-	public tk2dSpriteAnimationClip() { }
-
 	/// <summary>E.g. new tk2dSpriteAnimationClip("attack", 12, 6, looped: false, eventFrames: 3).</summary>
 	public tk2dSpriteAnimationClip(string name, float fps, int frameCount, bool looped = true, params int[] eventFrames) {
 		this.name = name;

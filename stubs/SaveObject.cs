@@ -1,9 +1,8 @@
+// Stand-in for the save plug-in's SaveObject: the game calls Initialize(name), Load(slot) and Save();
+// here the save is a plain file named by the name and the slot, in the working folder.
 using System.IO;
 
-/// <summary>
-/// The save file: Initialize names it, Load reads a slot's file (name + slot, in the working folder)
-/// when there is one, Save writes it back.
-/// </summary>
+/// <summary>Load reads the slot's file when there is one; Save writes it back.</summary>
 public static class SaveObject
 {
 	static string saveName;
