@@ -14,12 +14,13 @@ public class FrameworkJobs : FrameworkScene {
 	public void PuppetRunsUpdatesDelaysTweensListensAndControlsOnlyInItsStateAndUnpaused() {
 		Puppet pup = NewPuppet("fwPuppet");
 		pup.myPlayer = 5;
-		int updates = 0, delays = 0, heard = 0, pressed = 0;
+		int updates = 0, delays = 0, heard = 0, plain = 0, pressed = 0;
 		float value = 0;
 		pup.SetUpdate(() => updates++, "count");
 		pup.WaitToDo(() => delays++, 3);
 		pup.Tween("move", DOTween.To(() => value, x => value = x, 1, 1f).SetEase(Ease.Linear));
 		pup.Listen<int>("fwHeard", n => heard += n);
+		pup.Listen("fwPlain", () => plain++);
 		pup.RegisterControl(InputPhase.ButtonDown, ControllerButton.A, () => pressed++, "press");
 		KeyCode a = Inputs.GetButtonKey(ControllerButton.A, 5);
 		Frames(2);
@@ -31,13 +32,15 @@ public class FrameworkJobs : FrameworkScene {
 		Input.held.Remove(a);
 		Frames(2);
 		PuppetMaster.gameCaller.Call("fwHeard", 1);
-		Assert.Equal((2, 0, stopped, 0, 0), (updates, delays, value, heard, pressed));
+		PuppetMaster.gameCaller.Call("fwPlain");
+		Assert.Equal((2, 0, stopped, 0, 0, 0), (updates, delays, value, heard, plain, pressed));
 
 		PuppetMaster.gameState = GameState.Play;
 		Input.held.Add(a);
 		Frames(2);
 		PuppetMaster.gameCaller.Call("fwHeard", 1);
-		Assert.Equal((4, 1, 1, 1), (updates, delays, heard, pressed));
+		PuppetMaster.gameCaller.Call("fwPlain");
+		Assert.Equal((4, 1, 1, 1, 1), (updates, delays, heard, plain, pressed));
 		Assert.True(value > stopped);
 
 		pup.Pause();
@@ -46,6 +49,13 @@ public class FrameworkJobs : FrameworkScene {
 		pup.Resume();
 		Frames(1);
 		Assert.Equal(5, updates);
+
+		// Cancelling what was never listened to does nothing; cancelling all ends both kinds.
+		pup.CancelListen("fwPlain", (Action)(() => plain++));
+		pup.CancelListen();
+		PuppetMaster.gameCaller.Call("fwHeard", 1);
+		PuppetMaster.gameCaller.Call("fwPlain");
+		Assert.Equal((1, 1), (heard, plain));
 	}
 
 	[Fact]
@@ -221,7 +231,7 @@ public class FrameworkJobs : FrameworkScene {
 			typeof(UIReactionRotate), typeof(UIReactionFunction), typeof(UIButton));
 		Tune(button.GetComponent<UIReactionColor>(), ReactionTrigger.Highlight, "end", Red);
 		Tune(button.GetComponent<UIReactionSlide>(), ReactionTrigger.None, "end", new Vector3(50, 0, 0));
-		Tune(button.GetComponent<UIReactionRotate>(), ReactionTrigger.None, "end", 90f);
+		Tune(button.GetComponent<UIReactionRotate>(), ReactionTrigger.Select, "end", 90f);
 		Tune(button.GetComponent<UIReactionFunction>(), ReactionTrigger.None, "function", "Other");
 		button.GetComponent<UIButton>().function = "Press";
 		GameObject classed = Child(page, "fwClassButton", typeof(UIClass), typeof(UIButton));
@@ -252,7 +262,10 @@ public class FrameworkJobs : FrameworkScene {
 		Assert.True(page.activeSelf && page.transform.localScale.y < 1);
 		Frames(10);
 		Assert.False(page.activeSelf || shadeCopy.isOpen || shadeCopy.gameObject.activeSelf);
-		Object.Destroy(classed.GetComponent<UIClass>().model.gameObject);
+		GameObject modelCopy = classed.GetComponent<UIClass>().model.gameObject;
+		Object.Destroy(classed);
+		Frames(2);
+		Assert.False(modelCopy);
 	}
 
 	[Fact]

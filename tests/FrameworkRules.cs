@@ -33,6 +33,15 @@ public class FrameworkRules : FrameworkScene {
 		expected.Add("added");
 		expected.Add("L");
 		Assert.Equal(expected, ran);
+
+		// The delay that ended in its round is used again, listed once, so it waits its frame.
+		pup.CancelUpdate();
+		ran.Clear();
+		pup.WaitToDo(() => ran.Add("reused"), 1);
+		Engine.Frame();
+		Assert.Empty(ran);
+		Engine.Frame();
+		Assert.Equal(new[] { "reused" }, ran);
 	}
 
 	[Fact]
@@ -82,6 +91,14 @@ public class FrameworkRules : FrameworkScene {
 		Frames(2);
 		Assert.Equal(0, c);
 		Assert.False(replaced.IsPlaying());
+
+		// The longest last: it still ends the tag, and the shorter waits for it.
+		Tweener first = DOTween.To(() => b, x => b = x, 0, 0.25f), last = DOTween.To(() => c, x => c = x, 1, 0.5f);
+		pup.Tween("reversed", first, last);
+		Frames(20);
+		Assert.True(first.IsComplete() && last.IsPlaying());
+		Frames(12);
+		Assert.False(first.IsComplete() || last.IsComplete());
 	}
 
 	[Fact]
@@ -102,25 +119,37 @@ public class FrameworkRules : FrameworkScene {
 	}
 
 	[Fact]
-	public void InputsRepeatAfterTheFirstCooldownThenTheRepeatOneAndAtOnceOnATurn() {
+	public void InputsRepeatAfterTheFirstCooldownThenTheRepeatOneAndAtOnceOnATurnAlsoForAnyPlayerAndReadShouldersLikeTriggers() {
 		List<string> got = new List<string>();
 		int frame = 0;
 		Action button = () => got.Add("b" + frame);
 		Action<Vector2> pad = v => got.Add((v.x > 0 ? "r" : "l") + frame);
+		// Player 0 listens to every player's X; player 2 holds it.
+		Action any = () => got.Add("x" + frame);
+		float shoulders = 0;
+		Action<Vector2> shoulder = v => shoulders += v.x;
 		Inputs.RegisterControl(InputPhase.ButtonRepeat, ControllerButton.B, 5, button, 5, 2);
 		Inputs.RegisterControl(InputPhase.AxisRepeat, AxisedControl.DPad, 5, pad, 5, 2);
+		Inputs.RegisterControl(InputPhase.ButtonRepeat, ControllerButton.X, 0, any, 5, 2);
+		Inputs.RegisterControl(InputPhase.AxisContinuous, AxisedControl.ShoulderButtons, 5, shoulder);
 		Input.held.Add(Inputs.GetButtonKey(ControllerButton.B, 5));
+		Input.held.Add(Inputs.GetButtonKey(ControllerButton.X, 2));
+		Input.held.Add(Inputs.GetButtonKey(ControllerButton.RB, 5));
 		for (frame = 1; frame <= 12; frame++) {
 			Input.axes[Inputs.GetAxisName(ControllerAxis.DX, 5)] = frame < 10 ? 1 : -1;
 			Engine.Frame();
 		}
 		Inputs.UnRegisterControl(InputPhase.ButtonRepeat, ControllerButton.B, 5, button);
 		Inputs.UnRegisterControl(InputPhase.AxisRepeat, AxisedControl.DPad, 5, pad);
-		Assert.Equal(new[] { "b1", "r1", "b6", "r6", "b8", "r8", "b10", "l10", "b12", "l12" }, got);
+		Inputs.UnRegisterControl(InputPhase.ButtonRepeat, ControllerButton.X, 0, any);
+		Inputs.UnRegisterControl(InputPhase.AxisContinuous, AxisedControl.ShoulderButtons, 5, shoulder);
+		Assert.Equal(new[] { "x1", "b1", "r1", "x6", "b6", "r6", "x8", "b8", "r8", "x10", "b10", "l10", "x12", "b12", "l12" }, got);
+		// RB counts up, as the right trigger does.
+		Assert.Equal(12, shoulders);
 	}
 
 	[Fact]
-	public void InputsFollowRemapsLoseASuspendedFrameAndDeliverACancelledAxisAgain() {
+	public void InputsFollowRemapsLoseASuspendedFrameDeliverACancelledAxisAgainAndLetACallbackRemoveOthers() {
 		List<string> got = new List<string>();
 		KeyCode sixB = Inputs.GetButtonKey(ControllerButton.B, 6);
 		Inputs.keybinds[sixB] = new List<KeyCode> { KeyCode.Escape };
@@ -135,6 +164,15 @@ public class FrameworkRules : FrameworkScene {
 		Inputs.RegisterControl(InputPhase.ButtonDown, ControllerButton.B, 6, escape);
 		Inputs.RegisterControl(InputPhase.ButtonDown, ControllerButton.Y, 7, seven);
 		Inputs.RegisterControl(InputPhase.AxisRepeat, AxisedControl.RightStick, 5, stick, 5, 2);
+		// A callback that takes itself and the other one off the same axis.
+		Action<Vector2> other = v => got.Add("other"), both = null;
+		both = v => {
+			got.Add("both");
+			Inputs.UnRegisterControl(InputPhase.AxisRepeat, AxisedControl.LeftStick, 5, other);
+			Inputs.UnRegisterControl(InputPhase.AxisRepeat, AxisedControl.LeftStick, 5, both);
+		};
+		Inputs.RegisterControl(InputPhase.AxisRepeat, AxisedControl.LeftStick, 5, other);
+		Inputs.RegisterControl(InputPhase.AxisRepeat, AxisedControl.LeftStick, 5, both);
 		Inputs.keybinds.Remove(sixB);
 		Inputs.playerbinds.Remove(7);
 		Hold(KeyCode.Escape);
@@ -143,10 +181,13 @@ public class FrameworkRules : FrameworkScene {
 		Hold(KeyCode.Escape);
 		Input.axes[Inputs.GetAxisName(ControllerAxis.RY, 5)] = 1;
 		Frames(3);
+		Input.axes.Clear();
+		Input.axes[Inputs.GetAxisName(ControllerAxis.LX, 5)] = 1;
+		Frames(1);
 		Inputs.UnRegisterControl(InputPhase.ButtonDown, ControllerButton.B, 6, escape);
 		Inputs.UnRegisterControl(InputPhase.ButtonDown, ControllerButton.Y, 7, seven);
 		Inputs.UnRegisterControl(InputPhase.AxisRepeat, AxisedControl.RightStick, 5, stick);
-		Assert.Equal(new[] { "escape", "seven", "stick", "stick" }, got);
+		Assert.Equal(new[] { "escape", "seven", "stick", "stick", "both" }, got);
 	}
 
 	[Fact]
@@ -311,6 +352,51 @@ public class FrameworkRules : FrameworkScene {
 			Assert.True(three.TryGetValue(key, out pairs));
 			Assert.Equal((key + (key == "b" ? 1 : 2), key), (strings[0], pairs[0].one));
 			Assert.Equal(strings[0], pairs[0].two);
+		}
+	}
+
+	[Fact]
+	public void AClassModelsControlNavigatesTheButtonsOfItsItemAndLeavesItsInnerControlInPlace() {
+		Ui();
+		GameObject model = Engine.BuildAsleep(() => new GameObject("fwNavModel", typeof(UIClassModel), typeof(UIControl)));
+		GameObject root = Asleep("fwClassNav");
+		GameObject page = Child(root, "fwClassPage", typeof(UIPage), typeof(UIClass));
+		page.GetComponent<UIClass>().model = model.GetComponent<UIClassModel>();
+		Child(page, "fwClassButton", typeof(UIButton)).GetComponent<UIButton>().function = "Press";
+		GameObject inner = Child(page, "fwInnerControl", typeof(UIControl));
+		root.SetActive(true);
+		page.GetComponent<UIPage>().Open(true, false);
+		Frames(15);
+		Hold(Inputs.GetButtonKey(ControllerButton.A, 1));
+		Assert.Equal(new[] { "Press fwClassButton" }, fpi.calls);
+		Assert.Same(page.transform, inner.transform.parent);
+	}
+
+	[Fact]
+	public void WithTheMouseAPageOpensWithNothingHighlightedAndTheStickMovesOnFromTheButtonPointedAt() {
+		UI ui = Ui();
+		ui._usesControllers = false;
+		try {
+			GameObject root = Asleep("fwMouse");
+			GameObject page = Child(root, "fwMousePage", typeof(UIPage), typeof(UIControl));
+			UIButton[] buttons = new UIButton[2];
+			for (int i = 0; i < 2; i++) {
+				buttons[i] = Child(page, "fwMouse" + i, typeof(UIButton)).GetComponent<UIButton>();
+				buttons[i].function = "Press";
+				buttons[i].transform.localPosition = new Vector3(i * 100, 0, 0);
+			}
+			root.SetActive(true);
+			page.GetComponent<UIPage>().Open(true, false);
+			Frames(15);
+			Stick(ControllerAxis.LX, 1);
+			Hold(Inputs.GetButtonKey(ControllerButton.A, 1));
+			Assert.Empty(fpi.calls);
+			buttons[0].Highlight();
+			Stick(ControllerAxis.LX, 1);
+			Hold(Inputs.GetButtonKey(ControllerButton.A, 1));
+			Assert.Equal(new[] { "Press fwMouse1" }, fpi.calls);
+		} finally {
+			ui._usesControllers = true;
 		}
 	}
 

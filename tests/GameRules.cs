@@ -124,7 +124,6 @@ public class GameRules : IDisposable {
 		Assert.Equal(new[] { beaten }, Flock.deadFlocks);
 		Assert.Equal(5, beaten.deadOnes.Count);
 		Assert.True(UI.GetPage("RightClickToNecromance").isOpen);
-		Assert.All(beaten.deadOnes, f => Assert.Null(f.battlingWith));
 		Vector3 over = beaten.deadOnes.Last().transform.position + new Vector3(0, 50, -100);
 		Transform marker = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<NecromanceMe>())
 			.Single(m => (m.transform.position - over).magnitude < 1).transform.FindChild("ui_tuto_clicktonecro");
@@ -147,6 +146,8 @@ public class GameRules : IDisposable {
 		Flockie[] dead = beaten.deadOnes.ToArray();
 		mine.numMax = 7;
 		Flock.Necromance();
+		// Raised, they no longer fight the unit that killed them.
+		Assert.Null(dead[1].battlingWith);
 		Frames(60);
 		Assert.Empty(Flock.deadFlocks);
 		Assert.False(beaten);

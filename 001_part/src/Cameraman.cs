@@ -33,7 +33,7 @@ public class Cameraman : Base
 	finalPos.y=Mathf.Clamp (finalPos.y,-2450,950);
 	transform.localPosition=finalPos;
     }
-    void OnColliderStay2D(Collision2D coll) {
+    void OnCollisionStay2D(Collision2D coll) {
 	Debug.Log("collo");
     }
 }

@@ -399,6 +399,8 @@ public class Flockie : Hurter {
 		transform.parent = myFlock.transform.parent;
 		anim.Library = allyLibrary;
 		this.myFlock = myFlock;
+		// Its fight ended with its death: a paused unit does not hear combatFinished.
+		battlingWith = null;
 		accel += 2;
 		rig.velocity = Vector2.zero;
 		playAnim ("resurrect");

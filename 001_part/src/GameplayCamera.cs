@@ -96,7 +96,10 @@ public class GameplayCamera : MonoBehaviour
 		set
 		{
 			_followX = value;
-			beginToFollow();
+			if (toFollow != null)
+			{
+				beginToFollow();
+			}
 		}
 	}
 	
@@ -248,7 +251,7 @@ public class GameplayCamera : MonoBehaviour
 		}
 		else if (newPos.y - (diffResolution.y * 0.5f) < -3000f)
 		{
-			newPos.y = -3000f;
+			newPos.y = -3000f + diffResolution.y * 0.5f;
 		}
 		
 		transform.position = newPos;

@@ -145,11 +145,11 @@ public class Shaker : MonoBehaviour
 		Tweener shookDify;
 		if (time == -1)
 		{
-			shookDify = transform.DOShakePosition(100000, new Vector3(intensityX, intensityY));
+			shookDify = transform.DOShakePosition(100000, new Vector3(intensityX, intensityY), vibrato, randomness);
 		}
 		else
 		{
-			shookDify = transform.DOShakePosition(time, new Vector3(intensityX, intensityY));
+			shookDify = transform.DOShakePosition(time, new Vector3(intensityX, intensityY), vibrato, randomness);
 		}
 		shookDify.OnComplete(ComebackTo0);
 		// Killing the shake also calls ComebackTo0, which cancels shake again; this relies on the

@@ -150,9 +150,8 @@ public class Inputs : MonoBehaviour {
                         break;
                     }
                 }
-                // A held button yields 0 and a released one 1, so RB alone gives -1, LB alone
-                // gives +1, both or neither give 0.
-                ip = new Vector2((v1 ? 0 : 1) - (v2 ? 0 : 1), 0);
+                // As with the triggers, RB alone gives +1, LB alone gives -1, both or neither give 0.
+                ip = new Vector2((v1 ? 1 : 0) - (v2 ? 1 : 0), 0);
             } else {
                 float v1 = 0;
                 float v2 = 0;
@@ -200,7 +199,9 @@ public class Inputs : MonoBehaviour {
                 List<Action<Vector2>> mActions = checkAxis.actions;
                 int a = mActions.Count;
                 while (a-- > 0) {
-                    mActions[a](ip);
+                    // Guards against callbacks that removed several listeners, as for buttons.
+                    if (a < mActions.Count)
+                        mActions[a](ip);
                 }
                 // A callback may call CancelLastAxis to keep this input from counting as the last
                 // delivered direction.
@@ -234,12 +235,16 @@ public class Inputs : MonoBehaviour {
                             // or below.
                             if (--checkInput.cooldown>0) {
                                 press = false;
+                                // A held key still cooling down ends the search, as a press does.
+                                j = 0;
                             } else {
                                 // A value below -100 can only come from the released marker, so
                                 // the first repeat after a press gets the longer delay.
                                 checkInput.cooldown = checkInput.cooldown < -100 ? checkInput.firstRepeatCooldown : checkInput.repeatCooldown;
                             }
-                        } else {
+                        } else if (j == 0) {
+                            // Released only when none of the listener's keys is held: a held one
+                            // ends the loop before this.
                             checkInput.cooldown = -1000;
                         }
                         break;

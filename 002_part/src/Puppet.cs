@@ -301,9 +301,6 @@ public class Puppet : MonoBehaviour
 	}
 	PuppetAction GetAndRemoveUpdate(string tag)
 	{
-		// This resets the shared counter used to number coins in Awake, so coin names restart at
-		// zero after any update lookup.
-		Puppet.index = -1;
 		int i = this.myUpdates.Count;
 		while (i-- > 0)
 		{
@@ -414,10 +411,8 @@ public class Puppet : MonoBehaviour
 			{
 				this.listens = new List<ListenObject>();
 			}
-			// The caller gets the raw action here, and ListenObject.Get also registers its own
-			// gated Call wrapper, so the action runs even while the puppet is disabled, and
-			// CancelListen removes only the wrapper.
-			PuppetMaster.gameCaller.Listen(toListen, action);
+			// ListenObject.Get registers its gated Call wrapper, so the action runs only while the
+			// puppet is enabled, and CancelListen removes it.
 			ListenObject myListen = ListenObject.Get(listen: toListen, action: (object)action, pup: this, gameCaller: PuppetMaster.gameCaller);
 			this.listens.Add(item: myListen);
 		}
@@ -430,11 +425,13 @@ public class Puppet : MonoBehaviour
 		}
 		if (PuppetMaster.gameCaller != null)
 		{
-			// Find returns null when nothing matches, and Delete then throws, so only cancel pairs
-			// that were registered.
+			// Find returns null when nothing matches, and then there is nothing to cancel.
 			ListenObject listenObject = this.listens.Find((ListenObject x) => x.listen == toListen && x.action == action);
-			listenObject.Delete();
-			this.listens.Remove(item: listenObject);
+			if (listenObject != null)
+			{
+				listenObject.Delete();
+				this.listens.Remove(item: listenObject);
+			}
 		}
 	}
 	public void CancelListen()
@@ -465,18 +462,21 @@ public class Puppet : MonoBehaviour
 		}
 		int i = tweens.Length;
 		Tweener master = null;
-		// This picks the tween with the longest duration plus delay as master. Every tween except
-		// the first one looked at, which is the last in the array, loses auto-kill. For example,
-		// with durations 1, 3 and 2 and no delays, the master is the 3-second tween. An empty
-		// array leaves master null, and the next call then throws.
+		// This picks the tween with the longest duration plus delay as master. Every tween but the
+		// master loses auto-kill. For example, with durations 1, 3 and 2 and no delays, the master
+		// is the 3-second tween. An empty array leaves master null, and the next call then throws.
 		while (i-- > 0)
 		{
 			if (master != null)
 			{
-				master.SetAutoKill(autoKillOnCompletion: false);
 				if (master.Duration(includeLoops: true) + master.Delay() < tweens[i].Duration(includeLoops: true) + tweens[i].Delay())
 				{
+					master.SetAutoKill(autoKillOnCompletion: false);
 					master = tweens[i];
+				}
+				else
+				{
+					tweens[i].SetAutoKill(autoKillOnCompletion: false);
 				}
 			}
 			else
@@ -981,6 +981,7 @@ class ListenObject
 	Caller gameCaller;
 
 	bool withType = false;
+	Action cancelTyped;
 
 	static Stack<ListenObject> cache = new Stack<ListenObject>();
 	public static ListenObject Get<T>(string listen, Action<T> action, Puppet pup, Caller gameCaller)
@@ -1001,6 +1002,7 @@ class ListenObject
 		listenObject.withType = true;
 		listenObject.gameCaller = gameCaller;
 		gameCaller.Listen<T>(listen, new Action<T>(listenObject.Call<T>));
+		listenObject.cancelTyped = () => gameCaller.CancelListen<T>(listen, new Action<T>(listenObject.Call<T>));
 		return listenObject;
 	}
 	public static ListenObject Get(string listen, object action, Puppet pup, Caller gameCaller)
@@ -1043,9 +1045,15 @@ class ListenObject
 
 	internal void Delete()
 	{
-		// Delete cancels only the untyped Call wrapper, so a typed listener registered through
-		// Call<T> stays attached to the caller after Delete.
-		this.gameCaller.CancelListen(this.listen, new Action(this.Call));
+		// Delete cancels the wrapper that Get registered: the typed Call<T> or the untyped Call.
+		if (this.withType)
+		{
+			this.cancelTyped();
+		}
+		else
+		{
+			this.gameCaller.CancelListen(this.listen, new Action(this.Call));
+		}
 		this.gameCaller = null;
 		this.action = null;
 		cache.Push(this);

@@ -217,8 +217,11 @@ public class PuppetMaster : MonoBehaviour
 	public static Puppet GetStaticPuppet(string name)
 	{
 		Puppet pup = null;
-		// The indexer throws KeyNotFoundException for a name never passed to SetStaticPuppet.
+		// The indexer throws KeyNotFoundException for a name never passed to SetStaticPuppet. One
+		// destroyed by CycleGameplay is built again for the same states.
 		pup = staticPuppetsString[name];
+		if (pup == null)
+			pup = SetStaticPuppet(name, false, pup.activeStates);
 
 		return pup;
 	}
@@ -327,8 +330,9 @@ public class PuppetMaster : MonoBehaviour
 
 	/// <summary>
 	/// Runs one loop's list, then up to five rounds of actions queued during it, all in the same
-	/// frame. Each round merges the new actions into the phase list in order and runs only those,
-	/// which may queue more.
+	/// frame. Each round runs only the new actions, which may queue more, then merges those still
+	/// running into the phase list in order. What is still queued after five rounds waits there for
+	/// the next frame.
 	/// </summary>
 	void updateComplete(List<PuppetAction> updates)
 	{
@@ -340,12 +344,14 @@ public class PuppetMaster : MonoBehaviour
 		int i = 0;
 		while(addedTasks.Count > 0 && i++ < 5)
 		{
-			// Copied first because AddTasks clears addedTasks; the copy is what runs this round.
+			// The copy is what runs this round; actions it queues go to the emptied addedTasks, and
+			// one that ends in this round never reaches the phase list.
 			addedAddedTasks.AddRange(addedTasks);
-			AddTasks(addedTasks);
+			addedTasks.Clear();
 			update(addedAddedTasks);
-			addedAddedTasks.Clear();
+			AddTasks(addedAddedTasks);
 		}
+		AddTasks(addedTasks);
 		// After five rounds i is already 5, so the warning also shows when the fifth round left
 		// nothing queued.
 		if (i >= 5)

@@ -32,7 +32,9 @@ public class UIClass : MonoBehaviour {
 	}
 
 	void OnDestroy(){
-
+		// The private model copy goes with its item.
+		if(model != null)
+			Destroy(model.gameObject);
 	}
 
 	void GetModel(){

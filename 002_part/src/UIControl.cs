@@ -118,7 +118,8 @@ public class UIControl : MonoBehaviour {
 			direction = new UnityEngine.Vector2(horizontolly?(direction.x > 0?1:-1):0, horizontolly?0:(direction.y > 0?1:-1));
 		}
 		direction.Normalize();
-		if(buttons.Length > 0)
+		// Navigation moves on from the selected button, so nothing moves until one is selected.
+		if(buttons.Length > 0 && _theSelectedButton != null)
 			HighlightNextButton(direction);
 	}
 	void OnSelectButton(){
@@ -232,13 +233,13 @@ public class UIControl : MonoBehaviour {
 		// Subcategories come first and also count as buttons, so navigation can land on a group as
 		// a whole.
 		List<UIButton> list = new List<UIButton>(childSubgroups);
-		list.AddRange(GetComponentsInChildren<UIButton>());
+		list.AddRange(myItem.GetComponentsInChildren<UIButton>());
 
 		buttons = list.ToArray();
 		l = buttons.Length;
 		while(l-->0)
 			buttons[l].SetMyControl(this);
-		if(childControls.Length > 1 || childSubgroups.Length > 0){
+		if(listAux.Count > 0){
 			l = childControls.Length;
 			while(l-->0)
 				if(childControls[l]!= this)

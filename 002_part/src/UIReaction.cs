@@ -152,7 +152,7 @@ public class UIReaction : MonoBehaviour {
 	}
 	void OnSelect(bool instant){
 		// Select uses trigger None as well.
-		if(trigger == ReactionTrigger.None || trigger == ReactionTrigger.SelectUnselect){
+		if(trigger == ReactionTrigger.None || trigger == ReactionTrigger.Select || trigger == ReactionTrigger.SelectUnselect){
 			OnCalledWrapped(instant);
 			InterruptIfNeeded();
 		}

@@ -27,9 +27,9 @@ namespace DG.Tweening {
 			return Rotate(() => target.localRotation.eulerAngles, v => target.localRotation = Quaternion.Euler(v), endValue, duration);
 		}
 
-		/// <summary>Shakes localPosition by up to strength on each axis, 10 times a second.</summary>
-		public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength) {
-			return DOTween.Shake(() => target.localPosition, v => target.localPosition = v, duration, strength, 10, 90f);
+		/// <summary>Shakes localPosition by up to strength on each axis, vibrato times a second.</summary>
+		public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f) {
+			return DOTween.Shake(() => target.localPosition, v => target.localPosition = v, duration, strength, vibrato, randomness);
 		}
 
 		// Turns each Euler angle the short way round to its end, as DOTween's default rotate mode.
