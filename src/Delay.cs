@@ -28,7 +28,7 @@ public class Delay : PuppetAction {
 		pa.tag = tag;
 		pa._order = order;
 		pa._phase = phase;
-		pa.destroyed2 = pa.destroyed = false;
+		pa.recycled = pa.destroyed = false;
 		pa.action = act;
 		pa.time = time;
 
@@ -52,7 +52,7 @@ public class Delay : PuppetAction {
 	{
 		if(isOut)
 		{
-			Destroy2();
+			Recycle();
 		}
 		destroyed = true;
 	}
@@ -71,13 +71,13 @@ public class Delay : PuppetAction {
 	}
 
 
-	internal override void Destroy2()
+	internal override void Recycle()
 	{
-		if(destroyed2)
+		if(recycled)
 		{
 			return;
 		}
-		destroyed2 = true;
+		recycled = true;
 		if(pup != null)
 		{
 			pup.RemoveDelay(this);

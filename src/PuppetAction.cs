@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class PuppetAction {
 	/// <summary>
-	/// Pool kept apart from Delay's; Destroy2 pushes here and Get pops, so an old owner must not
+	/// Pool kept apart from Delay's; Recycle pushes here and Get pops, so an old owner must not
 	/// keep using a pooled action.
 	/// </summary>
 	private static Stack<PuppetAction> cache = new Stack<PuppetAction>();
@@ -46,9 +46,9 @@ public class PuppetAction {
 	public bool isOut;
 
 	/// <summary> 
-	/// Bool determining whether instance of the element is destroyed. Not the same as <see cref="destroyed"/>, as for order and recycling reasons after we remove <see cref="PuppetAction"/>, we place it on a cache pile to be 'recycled' by <see cref="Get">Get</see>. 
+	/// Bool determining whether the instance has been recycled. Not the same as <see cref="destroyed"/>, as for order and recycling reasons after we remove <see cref="PuppetAction"/>, we place it on a cache pile to be 'recycled' by <see cref="Get">Get</see>. 
 	/// </summary>
-	protected bool destroyed2 = false;
+	protected bool recycled = false;
 
 	/// <summary>
 	/// Set only when an instance is first built; a recycled one keeps its first value.
@@ -77,7 +77,7 @@ public class PuppetAction {
 		pa.tag = tag;
 		pa._order = order;
 		pa._phase = phase;
-		pa.destroyed2 = pa.destroyed = false;
+		pa.recycled = pa.destroyed = false;
 		pa.action = act;
 
 		// A new or recycled action stays out of every list until suspended is set to false, which
@@ -170,18 +170,18 @@ public class PuppetAction {
 		// finds it destroyed.
 		if(isOut)
 		{
-			Destroy2();
+			Recycle();
 		}
 		destroyed = true;
 	}
 	// destroys this instance and places it on given structure for reallocation (new).
-	internal virtual void Destroy2()
+	internal virtual void Recycle()
 	{	
 		// Stops one instance from being pushed twice and then handed out to two owners.
-		if(!destroyed2)
+		if(!recycled)
 		{
 			cache.Push(this);
-			destroyed2 = true;
+			recycled = true;
 		}
 	}
 }

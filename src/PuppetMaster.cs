@@ -379,7 +379,7 @@ public class PuppetMaster : MonoBehaviour
 			{
 				// The isOut check skips actions that Destroy has already pooled.
 				if(pa.destroyed && !pa.isOut)
-					pa.Destroy2();
+					pa.Recycle();
 				pa.isOut = true;
 				updates.RemoveAt(i);
 			}

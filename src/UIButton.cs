@@ -10,14 +10,14 @@ public class UIButton : UIGrouped {
 	Object fpi;
 	public string function;
 	protected UIControl myControl;
-	protected MethodInfo SF;
+	protected MethodInfo method;
 	
 	protected override void Awake(){
 		base.Awake();
 		fpi = UI.FPI;
-		// A method name with no match leaves SF null, so Select still sends its messages but calls
+		// A name with no matching method leaves method null, so Select still sends its messages but calls
 		// nothing.
-		SF = fpi.GetType().GetMethod(function);
+		method = fpi.GetType().GetMethod(function);
 
 	}
 	
@@ -52,8 +52,8 @@ public class UIButton : UIGrouped {
 			GroupSelectMe(instant);
 		}
 
-		if(SF == null){return;}
-		SF.Invoke(fpi, new object[]{this});
+		if(method == null){return;}
+		method.Invoke(fpi, new object[]{this});
 			
 	}
 	

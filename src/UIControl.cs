@@ -226,7 +226,7 @@ public class UIControl : MonoBehaviour {
 		}
 		l = childSubgroups.Length;
 		while(l-->0){
-			UIControlSubcategory btn = (UIControlSubcategory)childSubgroups[l];
+			UIControlSubcategory btn = childSubgroups[l];
 			listAux[btn.transform] = btn.transform.parent;
 			btn.transform.parent = null;
 		}
@@ -295,10 +295,10 @@ public class UIControl : MonoBehaviour {
 
 		float a = vecx.magnitude;
 		float b = vecy.magnitude;
-		float abphy = a / b;
+		float distanceRatio = a / b;
 
-		if(Mathf.Abs(dot) < (grid?0.4f:0.2f) || abphy < 0.5f || abphy > 2){
-			return (abphy > 1)?1:-1;
+		if(Mathf.Abs(dot) < (grid?0.4f:0.2f) || distanceRatio < 0.5f || distanceRatio > 2){
+			return (distanceRatio > 1)?1:-1;
 		}
 		// A dot difference such as 0.0005 rounds down to 0, so very small differences count as
 		// equal.

@@ -43,7 +43,7 @@ public class UIControlReaction : MonoBehaviour {
 	private ControllerButton[] buttons;
 	[HideInInspector]
 	public string function;
-	private MethodInfo SF;
+	private MethodInfo method;
 	private UnityEngine.Object fpi;
 	private UIControl controls;
 	private List<Action> unregisters = new List<Action>();
@@ -51,7 +51,7 @@ public class UIControlReaction : MonoBehaviour {
 		fpi = UI.FPI;
 		// The method is looked up once by name in Awake; the name in function must be a public
 		// method on the FPI object's type.
-		SF = fpi.GetType().GetMethod(function);
+		method = fpi.GetType().GetMethod(function);
 		controls = GetComponent<UIControl>();
 		// Requires a UIControl on the same object, because OnEnable and OnInput read it without a
 		// null check.
@@ -64,16 +64,15 @@ public class UIControlReaction : MonoBehaviour {
 		unregisters = new List<Action>();
 		int bl = buttons.Length;
 		while(bl-->0){
-			ControllerButton btn = buttons[bl];
 			int l = controls.controlSwitch.Length;
 			while(l-->0){
 				if(controls.controlSwitch[l]){
 					// Locals for the lambda to capture, so each unregister call removes exactly
 					// the button and player it registered.
-					int i2 = bl;
-					int j2 = l;
-					Inputs.RegisterControl(InputPhase.ButtonRepeat, buttons[i2], j2+1, OnInput);
-					unregisters.Add(()=>Inputs.UnRegisterControl(InputPhase.ButtonRepeat, buttons[i2], j2+1, OnInput));
+					int buttonIndex = bl;
+					int switchIndex = l;
+					Inputs.RegisterControl(InputPhase.ButtonRepeat, buttons[buttonIndex], switchIndex+1, OnInput);
+					unregisters.Add(()=>Inputs.UnRegisterControl(InputPhase.ButtonRepeat, buttons[buttonIndex], switchIndex+1, OnInput));
 				}
 			}
 		}
@@ -93,7 +92,7 @@ public class UIControlReaction : MonoBehaviour {
 
 	void OnInput(){
 		if(controls.isAllActive){
-			SF.Invoke(fpi, new object[]{
+			method.Invoke(fpi, new object[]{
 				myItem,
 			});
 			

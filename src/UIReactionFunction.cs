@@ -8,7 +8,7 @@ public class UIReactionFunction : UIReaction {
 
 	public string function;
 	Object fpi;
-	MethodInfo SF;
+	MethodInfo method;
 	UIItem item;
 
 
@@ -18,7 +18,7 @@ public class UIReactionFunction : UIReaction {
 		interrupt = false;
 		fpi = UI.FPI;
 		// GetMethod returns null for an unknown name, and OnCalled then does nothing.
-		SF = fpi.GetType().GetMethod(function);
+		method = fpi.GetType().GetMethod(function);
 		base.Awake();
 	}
 
@@ -29,13 +29,13 @@ public class UIReactionFunction : UIReaction {
 
 
 	protected override void OnCalled(bool instant){
-		if(SF == null){return;}
+		if(method == null){return;}
 		// An item that has a UIItem passes it as the sole argument. Otherwise the method is called
 		// with no arguments, so the target's signature must match.
 		if(item != null){
-			SF.Invoke(fpi, new object[]{item});
+			method.Invoke(fpi, new object[]{item});
 		}else{
-			SF.Invoke(fpi, null);
+			method.Invoke(fpi, null);
 		}
 	}
 

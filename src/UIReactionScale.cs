@@ -23,20 +23,20 @@ public class UIReactionScale : UIReaction {
 
 	protected override void OnCalled(bool instant){
 
-		Vector3 voie = begin;
-		Vector3 voue = end;
+		Vector3 beginValue = begin;
+		Vector3 endValue = end;
 
 		// An axis can't be tweened to a real 0. For example, begin (0, 2) with an initial scale of
 		// (1.5, 1) starts at (1.5, 2).
-		if(voie.x == 0){voie.x = initScale.x;}
-		if(voie.y == 0){voie.y = initScale.y;}
-		if(voue.x == 0){voue.x = initScale.x;}
-		if(voue.y == 0){voue.y = initScale.y;}
+		if(beginValue.x == 0){beginValue.x = initScale.x;}
+		if(beginValue.y == 0){beginValue.y = initScale.y;}
+		if(endValue.x == 0){endValue.x = initScale.x;}
+		if(endValue.y == 0){endValue.y = initScale.y;}
 		// Z is pinned to 1 to match the 2D setup, whatever the initial Z scale was.
-		voie.z = 1;
-		voue.z = 1;
+		beginValue.z = 1;
+		endValue.z = 1;
 
-		myItem.transform.localScale = voie;
-		tween = myItem.transform.DOScale(voue,time).SetEase(easing);
+		myItem.transform.localScale = beginValue;
+		tween = myItem.transform.DOScale(endValue,time).SetEase(easing);
 	}
 }

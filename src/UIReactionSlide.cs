@@ -21,22 +21,22 @@ public class UIReactionSlide : UIReaction {
 
 	protected override void OnCalled(bool instant){
 
-		Vector3 voie = begin;
-		Vector3 voue = end;
+		Vector3 beginValue = begin;
+		Vector3 endValue = end;
 
 		// Z is checked on begin and end directly, while X and Y are checked on the copies. Both
 		// give the same result here.
-		if(begin.z == 0){voie.z = initPos.z;}
-		if(end.z == 0){voue.z = initPos.z;}
+		if(begin.z == 0){beginValue.z = initPos.z;}
+		if(end.z == 0){endValue.z = initPos.z;}
 
 		// Exact local 0 can't be a target. For example, begin (0, 5, 0) from an initial position
 		// of (2, 1, 3) starts at (2, 5, 3).
-		if(voie.x == 0){voie.x = initPos.x;}
-		if(voie.y == 0){voie.y = initPos.y;}
-		if(voue.x == 0){voue.x = initPos.x;}
-		if(voue.y == 0){voue.y = initPos.y;}
+		if(beginValue.x == 0){beginValue.x = initPos.x;}
+		if(beginValue.y == 0){beginValue.y = initPos.y;}
+		if(endValue.x == 0){endValue.x = initPos.x;}
+		if(endValue.y == 0){endValue.y = initPos.y;}
 
-		myItem.transform.localPosition = voie;
-		tween = myItem.transform.DOLocalMove(voue, time).SetEase(easing);
+		myItem.transform.localPosition = beginValue;
+		tween = myItem.transform.DOLocalMove(endValue, time).SetEase(easing);
 	}
 }
