@@ -31,7 +31,7 @@ public class Inputs : MonoBehaviour {
         }
         // Each player gets a block of 20 joystick key codes; player 0 maps to the any-joystick
         // codes. Example: player 2, button 3 gives JoystickButton0 + 43.
-        return (KeyCode)(KeyCode.JoystickButton0 + player * 20 + (int)key);
+        return KeyCode.JoystickButton0 + player * 20 + (int)key;
     }
 
     public static string GetAxisName(ControllerAxis axis, int player) {

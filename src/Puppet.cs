@@ -413,7 +413,7 @@ public class Puppet : MonoBehaviour
 			}
 			// ListenObject.Get registers its gated Call wrapper, so the action runs only while the
 			// puppet is enabled, and CancelListen removes it.
-			ListenObject myListen = ListenObject.Get(listen: toListen, action: (object)action, pup: this, gameCaller: PuppetMaster.gameCaller);
+			ListenObject myListen = ListenObject.Get(listen: toListen, action: action, pup: this, gameCaller: PuppetMaster.gameCaller);
 			this.listens.Add(item: myListen);
 		}
 	}
@@ -785,8 +785,7 @@ public class Puppet : MonoBehaviour
 			this.poolPath = base.name;
 			persistScenes = false;
 		}
-		Transform transform = base.transform;
-		transform.parent = Puppet.poolGameObjectInactive;
+		base.transform.parent = Puppet.poolGameObjectInactive;
 
 		base.SendMessage("OnPool", SendMessageOptions.DontRequireReceiver);
 
@@ -822,9 +821,8 @@ public class Puppet : MonoBehaviour
 		Stack<GameObject> stack;
 		if (!Puppet.cache.TryGetValue(poolPath, out stack))
 		{
-			Stack<GameObject> gameObjects = new Stack<GameObject>();
-			Puppet.cache[poolPath] = gameObjects;
-			stack = gameObjects;
+			stack = new Stack<GameObject>();
+			Puppet.cache[poolPath] = stack;
 		}
 		stack.Push(base.gameObject);
 		this.pooled = true;

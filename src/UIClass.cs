@@ -40,7 +40,7 @@ public class UIClass : MonoBehaviour {
 	void GetModel(){
 		// Each UIClass gets its own copy of the model, and the field is repointed from the prefab
 		// to that copy.
-		GameObject m = (GameObject)Instantiate(model.gameObject);
+		GameObject m = Instantiate(model.gameObject);
 		m.transform.parent = classParent;
 		model = m.GetComponent<UIClassModel>();
 		// Must run before any forwarded message, so the reactions target this item and not the
