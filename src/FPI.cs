@@ -164,7 +164,7 @@ public class FPI : MonoBehaviour {
 	public void UpdatePercent() {
 		// Fill ratio of flock size to numMax: 25 of 100 shows a quarter. numMax 0 gives infinity
 		// or NaN.
-		float perc = ((float)MyFlock.instance.flockies.Count) / ((float)(MyFlock.instance.numMax));
+		float perc = (float)MyFlock.instance.flockies.Count / MyFlock.instance.numMax;
 		// Every update also reopens the hud.
 		UI.GetPage ("hud").Open ();
 		UI.GetPage ("hud").GetComponentInChildren<tk2dClippedSprite> ().clipTopRight = new Vector2 (perc, 1);

@@ -144,11 +144,11 @@ public class Flock : Base
 	{
 		alreadyForgotten=false;
 		dontReactToMyFlock=true;
-		pup.WaitToDo(ForgetTheFlock2,200,"forget");
+		pup.WaitToDo(RememberTheFlock,200,"forget");
 		FindRandomObjective();
 	}
     }
-    void ForgetTheFlock2()
+    void RememberTheFlock()
     {
 		dontReactToMyFlock=false;
     }

@@ -57,7 +57,7 @@ public class Flockie : Hurter {
 
 		pup.Listen ("combatFinished", onCombatFinished);
 
-		playAnim2 ("idle");
+		playAnimWithTweens ("idle");
 	}
 
 	void onCombatFinished() {
@@ -171,10 +171,10 @@ public class Flockie : Hurter {
 		// Below about 38.7 speed (square root of 1500) the unit is stopped outright instead of
 		// drifting.
 		if (speeds.sqrMagnitude > 1500) {
-			playAnim2 ("run");
+			playAnimWithTweens ("run");
 		} else {
 			rig.velocity = Vector2.zero;
-			playAnim2 ("idle");
+			playAnimWithTweens ("idle");
 		}
 	}
 
@@ -219,11 +219,11 @@ public class Flockie : Hurter {
 		anim.AnimationEventTriggered = OnHitAttack;
 		anim.AnimationCompleted = OnFinishedAttack;
 		AudioController.Play ("swords");
-		playAnim2 ("attack");
+		playAnimWithTweens ("attack");
 	}
 
 	protected void OnFinishedAttack(tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2) {
-		playAnim2 ("idle");
+		playAnimWithTweens ("idle");
 	}
 
 	protected virtual  void OnHitAttack(tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2, int arg3) {
@@ -335,14 +335,14 @@ public class Flockie : Hurter {
 		
 		if (b && b.colIdentity == "flockie") {
 
-			Flockie flock = b as Flockie;
+			Flockie other = b as Flockie;
 			if (battlingWith == null) {
 				// Only units of opposite sides fight: the player's MyFlock against any other
 				// flock.
-				if ((flock.myFlock is MyFlock) != (myFlock is MyFlock))
-					BeginAttack (b as Flockie);
+				if ((other.myFlock is MyFlock) != (myFlock is MyFlock))
+					BeginAttack (other);
 			}
-			else if (flock == battlingWith) {
+			else if (other == battlingWith) {
 				pup.WaitToDo (EndAttack, 60, "endAttack");
 			}
 		}
@@ -427,7 +427,7 @@ public class Flockie : Hurter {
 	/// <summary>
 	/// Skips replaying the current state; every switch cancels the body tweens first.
 	/// </summary>
-	public void playAnim2(string animation, bool playAnyway = false) {
+	public void playAnimWithTweens(string animation, bool playAnyway = false) {
 		if (currentAnim == animation && !playAnyway)
 			return;
 		currentAnim = animation;

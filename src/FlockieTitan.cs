@@ -16,9 +16,9 @@ public class FlockieTitan : Flockie {
 
 	protected override void OnHitAttack(tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2, int arg3) {
 		AudioController.Play ("explosion");
-		var thing = Puppet.instantiate (orig, transform.position + new Vector3(0, -20, -100)).GetComponent<Explosion>();
-		thing.master = this;
-		var smtl = Puppet.instantiate (shatterFx, transform.position + new Vector3(0, -20, 10)).GetComponent<PoolOnAnimComplete>();
+		var explosion = Puppet.instantiate (orig, transform.position + new Vector3(0, -20, -100)).GetComponent<Explosion>();
+		explosion.master = this;
+		Puppet.instantiate (shatterFx, transform.position + new Vector3(0, -20, 10));
 	}
 
 	protected override void ResurrectComplete (tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2)
@@ -34,6 +34,6 @@ public class FlockieTitan : Flockie {
 	{
 		anim.AnimationEventTriggered = OnHitAttack;
 		anim.AnimationCompleted = OnFinishedAttack;
-		playAnim2 ("attack");
+		playAnimWithTweens ("attack");
 	}
 }

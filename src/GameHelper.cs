@@ -51,7 +51,7 @@ public class GameHelper
 		Vector2 pos2 = pos;
 		pos2.x = Mathf.Clamp(pos2.x, -6800f, 4500f);
 		pos2.y = Mathf.Clamp(pos2.y, -4500f, 2600f);
-		pos = (pos).normalized * pos2.magnitude;
+		pos = pos.normalized * pos2.magnitude;
 		pos.z = 3000;
 		
 		Puppet pup = Puppet.instantiate("flocks/" + instance.selectName(), pos).GetComponent<Puppet>();

@@ -83,8 +83,6 @@ public class GameplayCamera : MonoBehaviour
 		set 
 		{
 			_supposedXPosition = value;
-			// diff is computed but never used; the setter only records the last position.
-			float diff = _supposedXPosition - _supposedLastStaticPosition;
 			_supposedLastStaticPosition = _supposedXPosition;
 		}
 	}
@@ -182,7 +180,7 @@ public class GameplayCamera : MonoBehaviour
 		{
 			lFollowedPos.x = followX.transform.position.x;
 		}
-		Vector2 followedScreen = (Vector2)cam.WorldToScreenPoint(lFollowedPos);
+		Vector2 followedScreen = cam.WorldToScreenPoint(lFollowedPos);
 		
 		//calculate distance to wantedPosition
 		Vector2 wantDist = followedScreen - wantedPositionTransformed;
@@ -202,14 +200,14 @@ public class GameplayCamera : MonoBehaviour
 		}
 		
 		
-		float iiNeedX = wantedDistFromWantedPosition - dist;
-		if (iiNeedX > switchMaxSpeed)
+		float neededSpeed = wantedDistFromWantedPosition - dist;
+		if (neededSpeed > switchMaxSpeed)
 		{
-			iiNeedX = switchMaxSpeed;
+			neededSpeed = switchMaxSpeed;
 		}
 		
-		Vector2 newSpeeds = wantDist.normalized * iiNeedX;
-		float dif1 = newSpeeds.magnitude;
+		Vector2 newSpeeds = wantDist.normalized * neededSpeed;
+		float uncappedSpeed = newSpeeds.magnitude;
 		
 		if (newSpeeds.x > maxAllowedSpeedsAtTheMoment.x)
 		{
@@ -233,7 +231,7 @@ public class GameplayCamera : MonoBehaviour
 		
 		// Speed cut off by the limits is taken from this frame's gap reduction, so the gap closes
 		// more slowly while speed is capped.
-		resolutionAdjust -= (dif1 - curSpeed);
+		resolutionAdjust -= (uncappedSpeed - curSpeed);
 		// Vertical movement runs at half speed.
 		newSpeeds.y *= 0.5f;
 		
@@ -278,10 +276,10 @@ public class GameplayCamera : MonoBehaviour
 		{
 			lFollowedPos.x = followX.transform.position.x;
 		}
-		Vector2 followedScreen = (Vector2)cam.WorldToScreenPoint(lFollowedPos);
+		Vector2 followedScreen = cam.WorldToScreenPoint(lFollowedPos);
 		
 		//distance between wantedPosition and followed
-		Vector3 diff = (Vector3)(followedScreen - wantedPositionTransformed);
+		Vector3 diff = followedScreen - wantedPositionTransformed;
 		// The screen offset is applied directly as a world offset, so this assumes one screen
 		// pixel equals one world unit.
 		newPos -= diff * easeOut;
@@ -297,7 +295,6 @@ public class GameplayCamera : MonoBehaviour
 		
 		// Records this frame's movement so a later switch back to transition mode starts from the
 		// current velocity.
-		Vector3 lastSpds = posSpds;
 		posSpds = newPos - lPos;
 		
 		newPos = lPos + posSpds;

@@ -24,10 +24,10 @@ public class MyFlock : Flock {
 		Cameraman.instance.Follow (transform);
 		// Deferred so sibling flockies have registered first; the +2 matches what ConvertTo gives
 		// raised units.
-		pup.WaitToDo (start2, 1);
+		pup.WaitToDo (DelayedStart, 1);
 	}
 
-	void start2() {
+	void DelayedStart() {
 		FPI.inst.UpdatePercent ();
 
 		if (isMyFlock) {

@@ -142,20 +142,20 @@ public class Shaker : MonoBehaviour
 	/// </summary>
 	public void shake(int time = -1, float intensityX = 5, float intensityY = 5, int vibrato = 12, float randomness = 90f)
 	{
-		Tweener shookDify;
+		Tweener shakeTween;
 		if (time == -1)
 		{
-			shookDify = transform.DOShakePosition(100000, new Vector3(intensityX, intensityY), vibrato, randomness);
+			shakeTween = transform.DOShakePosition(100000, new Vector3(intensityX, intensityY), vibrato, randomness);
 		}
 		else
 		{
-			shookDify = transform.DOShakePosition(time, new Vector3(intensityX, intensityY), vibrato, randomness);
+			shakeTween = transform.DOShakePosition(time, new Vector3(intensityX, intensityY), vibrato, randomness);
 		}
-		shookDify.OnComplete(ComebackTo0);
+		shakeTween.OnComplete(ComebackTo0);
 		// Killing the shake also calls ComebackTo0, which cancels shake again; this relies on the
 		// cancel being re-entrant.
-		shookDify.OnKill(ComebackTo0);
-		pup.Tween("shake",shookDify);
+		shakeTween.OnKill(ComebackTo0);
+		pup.Tween("shake",shakeTween);
 	}
 	
 	public void stopShake()
