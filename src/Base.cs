@@ -88,7 +88,8 @@ public class Base : MonoBehaviour {
 	public string colIdentity = "basic";
 
 	/// <summary>
-	/// Shares currentAnim with Flockie.playAnimWithTweens, so mixing both changes which calls are skipped.
+	/// Shares currentAnim with Flockie.playAnimWithTweens, so mixing both changes which calls are
+	/// skipped.
 	/// </summary>
 	public void playAnim(string animation, bool playAnyway = false) {
 		if (currentAnim == animation && !playAnyway)

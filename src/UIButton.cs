@@ -15,8 +15,8 @@ public class UIButton : UIGrouped {
 	protected override void Awake(){
 		base.Awake();
 		fpi = UI.FPI;
-		// A name with no matching method leaves method null, so Select still sends its messages but calls
-		// nothing.
+		// A name with no matching method leaves method null, so Select still sends its messages but
+		// calls nothing.
 		method = fpi.GetType().GetMethod(function);
 
 	}
